@@ -127,4 +127,11 @@ public partial class RegionSelectionOverlay : Window
             e.Handled = true;
         }
     }
+
+    protected override void OnClosed(EventArgs e)
+    {
+        // Closed any other way (e.g. Alt+F4): complete as cancelled so awaiting callers don't hang
+        _resultTcs.TrySetResult(null);
+        base.OnClosed(e);
+    }
 }
